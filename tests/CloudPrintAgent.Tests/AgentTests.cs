@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text.RegularExpressions;
-using Garravia.CloudPrintAgent;
 using Xunit;
 
 namespace CloudPrintAgent.Tests
@@ -15,8 +14,7 @@ namespace CloudPrintAgent.Tests
         {
             using (var server = new CloudServer())
             {
-                var agent = new PrintServiceHost();
-                agent.Start();
+                var agent = server.StartAgent();
                 server.WaitFor("Agent connected to /agents/test-agent with x-mhprintcloud-auth: test-key");
                 var first = server.WaitFor(@"Received: ([^\n]*\n)+?}");
                 Assert.Contains("\"__class\": \"PrinterSurveyResponseMsg\"", first.Value);
@@ -32,9 +30,7 @@ namespace CloudPrintAgent.Tests
         {
             using (var server = new CloudServer())
             {
-                var agent = new PrintServiceHost();
-                agent.Start();
-                server.WaitFor("PrinterSurveyResponseMsg");
+                var agent = server.StartAgent();
                 server.Type("hello");
                 server.Type("mhping");
                 server.WaitFor("Received: mhpong");
@@ -50,9 +46,7 @@ namespace CloudPrintAgent.Tests
         {
             using (var server = new CloudServer())
             {
-                var agent = new PrintServiceHost();
-                agent.Start();
-                server.WaitFor("PrinterSurveyResponseMsg");
+                var agent = server.StartAgent();
                 server.Type("{\"__class\":\"PrinterSurveyRequestMsg\"}");
                 var survey = server.WaitFor("(PrinterSurveyResponseMsg[^$]*){2}").Value;
                 agent.Stop();
@@ -74,9 +68,7 @@ namespace CloudPrintAgent.Tests
             var jobs = CompletedPdfJobs();
             using (var server = new CloudServer())
             {
-                var agent = new PrintServiceHost();
-                agent.Start();
-                server.WaitFor("PrinterSurveyResponseMsg");
+                var agent = server.StartAgent();
                 server.Type("print PDF " + file);
                 var id = server.WaitFor("Sent PrintRequestMsg (.*)").Groups[1].Value;
                 server.WaitFor($"\"requestId\": \"{id}\",\\s*\"successful\": true");

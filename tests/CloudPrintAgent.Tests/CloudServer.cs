@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Garravia.CloudPrintAgent;
 
 namespace CloudPrintAgent.Tests
 {
@@ -34,6 +35,14 @@ namespace CloudPrintAgent.Tests
         public string Output
         {
             get { lock (_output) return _output.ToString(); }
+        }
+
+        public PrintServiceHost StartAgent()
+        {
+            var agent = new PrintServiceHost();
+            agent.Start();
+            WaitFor("PrinterSurveyResponseMsg");
+            return agent;
         }
 
         public void Type(string line) => _process.StandardInput.WriteLine(line);
