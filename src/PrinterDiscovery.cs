@@ -49,16 +49,24 @@ namespace Garravia.CloudPrintAgent
                     // opened on that print server; any other name is looked up on the local
                     // spooler.
                     Match match = Regex.Match(installedPrinter, @"(?<machine>\\\\.*?)\\(?<queue>.*)");
-                    using (PrintServer server = match.Success ? new PrintServer(match.Groups["machine"].Value) : new LocalPrintServer())
+                    try
                     {
-                        string shareName = match.Success ? match.Groups["queue"].Value : installedPrinter;
-                        using (var queue = server.GetPrintQueue(shareName))
+                        using (PrintServer server = match.Success ? new PrintServer(match.Groups["machine"].Value) : new LocalPrintServer())
                         {
-                            var printer = ReadSettings(queue);
-                            printers.Add(printer);
+                            string shareName = match.Success ? match.Groups["queue"].Value : installedPrinter;
+                            using (var queue = server.GetPrintQueue(shareName))
+                            {
+                                var printer = ReadSettings(queue);
+                                printers.Add(printer);
 
-                            System.Console.WriteLine("Discovered printer {0}", printer);
+                                System.Console.WriteLine("Discovered printer {0}", printer);
+                            }
                         }
+                    }
+                    catch (System.Exception e)
+                    {
+                        // A printer that cannot be read is left out; the others are still reported.
+                        System.Console.WriteLine($"Error while discovering printer {printerName}:{e}");
                     }
                 }
 
