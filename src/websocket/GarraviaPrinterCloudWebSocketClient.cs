@@ -84,11 +84,10 @@ namespace Garravia.CloudPrintAgent.websocket
 
             try
             {
-                // Success is reported before printing; a later failure still sends a second reply
-                // with false for the same requestId.
+                // Success is reported once the picture has printed; a failure sends false instead.
+                _picturePrintService.PrintPicture(printData, printRequest.printer);
                 var successful = new PrintRequestResponseMsg(printRequest.requestId, true);
                 Send(c, successful);
-                _picturePrintService.PrintPicture(printData, printRequest.printer);
             }
             catch (Exception)
             {

@@ -75,6 +75,9 @@ namespace CloudPrintAgent.Tests
                 server.Type("print NoSuchPrinter " + file);
                 id = server.WaitFor("Sent PrintRequestMsg (.*)\n(.|\n)*Sent PrintRequestMsg (.*)").Groups[3].Value;
                 server.WaitFor($"\"requestId\": \"{id}\",\\s*\"successful\": false");
+                server.Type("mhping");
+                server.WaitFor("Received: mhpong");
+                Assert.DoesNotMatch($"\"requestId\": \"{id}\",\\s*\"successful\": true", server.Output);
                 agent.Stop();
             }
 
