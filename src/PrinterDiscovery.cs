@@ -11,7 +11,7 @@ namespace Garravia.CloudPrintAgent
     {
         public List<Printer> Printers;
 
-        public DiscoverResult(List<Printer> printer) => Printers = printer;
+        public DiscoverResult(List<Printer> printers) => Printers = printers;
     }
 
     /// <summary>
